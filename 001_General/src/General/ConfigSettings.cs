@@ -233,6 +233,15 @@ namespace General
             }
         }
         
+        /// <summary>
+        /// The HKCU path of the Live Update key that this class writes.
+        /// </summary>
+        internal string LiveUpdateKeyPath
+        {
+            get { return m_sReg_key_software + @"\MSI\" + Constants.__WINDOW_TITLE_OF_HELP_DESK__ +
+                         @"\" + Constants.__REG_SUBKEY_LIVE_UPDATE__; }
+        }
+
         public string ApplicationFolderPath
         {
             get { return Path.Combine(this.CompanyFolderPath,

@@ -10,7 +10,7 @@ namespace General
 {
     public class Connect
     {
-        private static string URL_LIVEUPDATE = "http://updates.example/App/liveupdate";
+        private static string URL_LIVEUPDATE = System.Configuration.ConfigurationManager.AppSettings["LiveUpdateUrl"] ?? "http://updates.example/App/liveupdate";
         
         internal static void CreateHttpClient(ref HttpClient httpClient, MediaTypeWithQualityHeaderValue headerMediaTypeValue)
         {
@@ -69,7 +69,7 @@ namespace General
         /// </summary>
         internal static void Download(Driver driver, string tempFolderPath, string filename)
         {
-            if (driver.CurrentStatus != Driver.ProcessStatus.Readied) return;
+            if (driver.CurrentStatus != Driver.ProcessStatus.READY_FOR_DOWNLOAD) return;
 
             try
             {
@@ -85,7 +85,7 @@ namespace General
 
                         output.Flush();
                         output.Close();
-                        driver.CurrentStatus = Driver.ProcessStatus.DownloadCompleted;
+                        driver.CurrentStatus = Driver.ProcessStatus.DOWNLOADED;
                     }
                     catch (Exception exDownload)
                     {

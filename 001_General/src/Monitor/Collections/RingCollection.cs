@@ -67,7 +67,7 @@ namespace Monitor.Collections
         {
 			if (size == array.Length) {
 				// Grows by half, with a minimum of 8 extra slots, so the initial capacity 0
-				// becomes 8, then 12, 18, 27.
+				// becomes 8, then 16, 24, 36.
 				int newcapacity = array.Length * 3 / 2;
 				if (newcapacity < (array.Length + 8)) {
 					newcapacity = array.Length + 8;
