@@ -204,7 +204,7 @@ namespace Notice
                         reg_key_software += @"\Wow6432Node";
 
                     }
-                    reg_key_software += @"\PELRAVEL\" + Constants.__WINDOW_TITLE_OF_HELP_DESK__ + @"\" + Constants.__REG_SUBKEY_NOTICE__;
+                    reg_key_software += @"\MSI\" + Constants.__WINDOW_TITLE_OF_HELP_DESK__ + @"\" + Constants.__REG_SUBKEY_NOTICE__;
                     // Registry.GetValue returns null when the key itself does not exist, so
                     // ToString throws and the catch below closes the pop-up. The notice subkey has
                     // to exist; only a missing value falls back to 7.
@@ -534,7 +534,7 @@ namespace Notice
                             }
                             else
                             {
-                                pan_flow.Children[newsitem.index].Visibility = Visibility.Collapsed;
+                                newsitem.Visibility = Visibility.Collapsed;
                             }
                         }
 
