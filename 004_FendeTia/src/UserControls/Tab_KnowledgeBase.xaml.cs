@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using General;
-using FendeTia.CS;
 using static General.Util;
 namespace FendeTia.UserControls
 {

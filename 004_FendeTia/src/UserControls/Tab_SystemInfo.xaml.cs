@@ -35,6 +35,9 @@ namespace FendeTia.UserControls
       mainwindow = win;
 
       InitializeComponent();
+
+      // get language resource that user is using
+      m_sCurrentLang = MultiLang.GetCurrentUILanguageResourceName();
     }
 
     private void UC_Tab_SystemInfo_Loaded(object sender, RoutedEventArgs e)
@@ -126,9 +129,9 @@ namespace FendeTia.UserControls
       _win.MessageType(MainWindow.MessageType.Input);      
       _win.ShowDialog();
             
-      // Only a Retry result from the dialog starts a send. Its token is copied into str_token
-      // before the worker runs.
-      if (_win.messageType == MainWindow.MessageType.Retry)
+      // Only an Ok result from the dialog, given for an accepted code, starts a send. Its token is
+      // copied into str_token before the worker runs.
+      if (_win.messageType == MainWindow.MessageReturnType.Ok)
       {
         try
         {

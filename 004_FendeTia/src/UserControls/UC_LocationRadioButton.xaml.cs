@@ -1,0 +1,25 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace FendeTia.UserControls
+{
+    /// <summary>
+    /// One location of SelcectLocationWindow; reports its Tag (country) and Content (name) when
+    /// checked.
+    /// </summary>
+    public partial class UC_LocationRadioButton : UserControl
+    {
+        public event SelcectLocationWindow.ReturnValueDelegate ReturnValueCallback;
+
+        public UC_LocationRadioButton()
+        {
+            InitializeComponent();
+        }
+
+        private void radio_button_Checked(object sender, RoutedEventArgs e)
+        {
+            ReturnValueCallback?.Invoke(Convert.ToString(radio_button.Tag), Convert.ToString(radio_button.Content));
+        }
+    }
+}
