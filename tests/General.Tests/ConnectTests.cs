@@ -21,6 +21,14 @@ namespace General.Tests
             };
         }
 
+        /// <summary>
+        /// A new folder, with the separator that Download expects at its end.
+        /// </summary>
+        private static string NewFolder()
+        {
+            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName + Path.DirectorySeparatorChar;
+        }
+
         [Fact]
         public void QueryServerGetsTheCatalogueItems()
         {
@@ -50,8 +58,7 @@ namespace General.Tests
         [Fact]
         public void DownloadWritesTheFileAndMarksItDownloaded()
         {
-            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()) + Path.DirectorySeparatorChar;
-            Directory.CreateDirectory(folder);
+            string folder = NewFolder();
             Driver driver = new Driver { Link = ServerFixture.Prefix + "files/HelpDesk_1.0.2000.0.zip", File = "HelpDesk_1.0.2000.0.zip" };
 
             Connect.Download(driver, folder, driver.File);
@@ -63,8 +70,7 @@ namespace General.Tests
         [Fact]
         public void DownloadOfAMissingFileStaysReady()
         {
-            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()) + Path.DirectorySeparatorChar;
-            Directory.CreateDirectory(folder);
+            string folder = NewFolder();
             Driver driver = new Driver { Link = ServerFixture.Prefix + "files/missing.zip", File = "missing.zip" };
 
             Connect.Download(driver, folder, driver.File);
@@ -75,8 +81,7 @@ namespace General.Tests
         [Fact]
         public void DownloadSkipsADriverThatIsNotReady()
         {
-            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()) + Path.DirectorySeparatorChar;
-            Directory.CreateDirectory(folder);
+            string folder = NewFolder();
             Driver driver = new Driver { Link = ServerFixture.Prefix + "files/HelpDesk_1.0.2000.0.zip", File = "x.zip", CurrentStatus = Driver.ProcessStatus.UNZIPPED };
 
             Connect.Download(driver, folder, driver.File);

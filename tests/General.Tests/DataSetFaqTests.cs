@@ -1,5 +1,7 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Newtonsoft.Json;
 using Xunit;
 using static General.Util;
@@ -45,6 +47,23 @@ namespace General.Tests
             dataSet.GetFaqListFromServer(QueryFaq("Model A15", "us", ""), "battery");
 
             Assert.Equal(new[] { "https://www.vendor.example/faq/battery-calibration" }, dataSet.FaqLst.Select(x => x.Link));
+        }
+
+        [Theory]
+        [InlineData("zh-TW", "tw")]
+        [InlineData("en", "en")]
+        public void UiLanguageIsTheRegionOfTheCulture(string culture, string expected)
+        {
+            CultureInfo saved = Thread.CurrentThread.CurrentUICulture;
+            Thread.CurrentThread.CurrentUICulture = new CultureInfo(culture);
+            try
+            {
+                Assert.Equal(expected, new DataSet().UiLanguage);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentUICulture = saved;
+            }
         }
     }
 }
