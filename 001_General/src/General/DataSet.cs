@@ -38,7 +38,6 @@ namespace General
             FaqLst = new ObservableCollection<Driver>(ReadListFromFile(Constants.__FN_DAT_FAQ_HISTORY_LIST__));
             DrvLst_NeedToBeUpdated = new List<Driver>();
             HotfixLst_NeedToBeUpdated = new List<Driver>();
-            DownloadURL = "";
         }
 
         #region Update
@@ -61,7 +60,14 @@ namespace General
         /// <summary>
         /// Link of the new help desk version found by the last check; empty before a check.
         /// </summary>
-        public string DownloadURL { get; private set; }
+        public string DownloadURL
+        {
+            get
+            {
+                Driver helpDesk = GetNewVersionOfHelpDesk();
+                return helpDesk == null ? "" : helpDesk.Link;
+            }
+        }
 
         /// <summary>
         /// True when the machine's manufacturer contains one of the manufacturer list, case
@@ -89,9 +95,6 @@ namespace General
                 .Where(item => installed.Any(app => string.Equals(app.Name, item.Name, StringComparison.OrdinalIgnoreCase)
                                                     && IsOlderVersion(app.DisplayVersion, item.DisplayVersion)))
                 .ToList();
-
-            Driver helpDesk = GetNewVersionOfHelpDesk();
-            DownloadURL = helpDesk == null ? "" : helpDesk.Link;
         }
 
         public Driver GetNewVersionOfHelpDesk()
