@@ -6,14 +6,9 @@ namespace General.Tests
 {
     public class ConfigSettingsTests
     {
-        private static string LiveUpdateKey()
-        {
-            return new ConfigSettings().LiveUpdateKeyPath;
-        }
-
         private static void DeleteSettingsKeys()
         {
-            string liveUpdate = LiveUpdateKey();
+            string liveUpdate = new ConfigSettings().LiveUpdateKeyPath;
             Registry.CurrentUser.DeleteSubKeyTree(liveUpdate.Substring(0, liveUpdate.LastIndexOf('\\')), false);
         }
 

@@ -1,7 +1,5 @@
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Newtonsoft.Json;
 using Xunit;
 using static General.Util;
@@ -54,16 +52,7 @@ namespace General.Tests
         [InlineData("en", "en")]
         public void UiLanguageIsTheRegionOfTheCulture(string culture, string expected)
         {
-            CultureInfo saved = Thread.CurrentThread.CurrentUICulture;
-            Thread.CurrentThread.CurrentUICulture = new CultureInfo(culture);
-            try
-            {
-                Assert.Equal(expected, new DataSet().UiLanguage);
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentUICulture = saved;
-            }
+            Assert.Equal(expected, ServerFixture.InUICulture(culture, () => new DataSet().UiLanguage));
         }
     }
 }

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Xunit;
@@ -130,16 +128,7 @@ namespace General.Tests
         [InlineData("en-US", "Resource_en")]
         public void ResourceNameKeepsTheRegionOnlyForChinese(string culture, string expected)
         {
-            CultureInfo saved = Thread.CurrentThread.CurrentUICulture;
-            Thread.CurrentThread.CurrentUICulture = new CultureInfo(culture);
-            try
-            {
-                Assert.Equal(expected, MultiLang.GetCurrentUILanguageResourceName());
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentUICulture = saved;
-            }
+            Assert.Equal(expected, ServerFixture.InUICulture(culture, MultiLang.GetCurrentUILanguageResourceName));
         }
     }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Configuration;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using Microsoft.Win32;
 using Xunit;
 
@@ -42,6 +44,23 @@ namespace General.Tests
                 key.SetValue("DisplayName", name);
                 key.SetValue("DisplayVersion", version);
                 key.SetValue("InstallDate", "20260101");
+            }
+        }
+
+        /// <summary>
+        /// Reads a value with the UI culture set to the one given, then puts the old one back.
+        /// </summary>
+        public static T InUICulture<T>(string culture, Func<T> read)
+        {
+            CultureInfo saved = Thread.CurrentThread.CurrentUICulture;
+            Thread.CurrentThread.CurrentUICulture = new CultureInfo(culture);
+            try
+            {
+                return read();
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentUICulture = saved;
             }
         }
 
