@@ -20,6 +20,7 @@ namespace General.Tests
 
         public ServerFixture()
         {
+            Directory.CreateDirectory(Constants.__FOLDER_PATH_TO_APPLICATION_SETTINGS__);
             m_server = new UpdateServer.Server(Prefix, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"));
             m_server.Start();
         }
