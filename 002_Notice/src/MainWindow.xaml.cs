@@ -685,6 +685,7 @@ namespace Notice
             // switches in the Completed handler; a button click switches at once without the fade.
             if (pan_flow.Children.Count >= 2)
             {
+                bool_newsLeft = Left;
                 if (!IsButtondown)
                 {
                     pan_flow.Children[int_News_children].BeginAnimation(OpacityProperty, Animation_news_out);
@@ -693,7 +694,6 @@ namespace Notice
                 {
                     Animation_news_out_Completed(null, null);
                 }
-                bool_newsLeft = Left;
             }
         }
 
