@@ -12,8 +12,8 @@ namespace FendeTia
         #region Variable declaration
         public enum MessageReturnType
         {
-            Ok,
-            Later
+            Later,
+            Ok
         }
 
         public enum MessageType
