@@ -59,12 +59,24 @@ namespace General.Tests
         public void DownloadWritesTheFileAndMarksItDownloaded()
         {
             string folder = NewFolder();
-            Driver driver = new Driver { Link = ServerFixture.Prefix + "files/HelpDesk_1.0.2000.0.zip", File = "HelpDesk_1.0.2000.0.zip" };
+            Driver driver = new Driver { Link = ServerFixture.Prefix + "files/HelpDesk_1.0.2000.0.zip", File = "HelpDesk_1.0.2000.0.zip", Crc = "FAB5027D" };
 
             Connect.Download(driver, folder, driver.File);
 
             Assert.Equal(Driver.ProcessStatus.DOWNLOADED, driver.CurrentStatus);
             Assert.Equal(191, new FileInfo(folder + driver.File).Length);
+        }
+
+        [Fact]
+        public void DownloadNotMatchingItsCrcIsDeletedAndFailed()
+        {
+            string folder = NewFolder();
+            Driver driver = new Driver { Link = ServerFixture.Prefix + "files/HelpDesk_1.0.2000.0.zip", File = "HelpDesk_1.0.2000.0.zip", Crc = "0BADC0DE" };
+
+            Connect.Download(driver, folder, driver.File);
+
+            Assert.Equal(Driver.ProcessStatus.DOWNLOADED_FAILED, driver.CurrentStatus);
+            Assert.False(File.Exists(folder + driver.File));
         }
 
         [Fact]

@@ -61,6 +61,7 @@ namespace General
             HttpClient httpClient = new HttpClient();
             CreateHttpClient(ref httpClient, new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("multipart/form-data"));
             string result = PostToHttpClient(postData, ref httpClient);
+            httpClient.Dispose();
             return result;
         }
 
@@ -79,13 +80,22 @@ namespace General
                     {
                         HttpClientHandler httpClientHandler = new HttpClientHandler();
                         httpClientHandler.UseProxy = false;
-                        HttpClient httpClient = new HttpClient(httpClientHandler);
-                        var response = httpClient.GetStreamAsync(driver.Link);
-                        response.Result.CopyTo(output);
+                        using (HttpClient httpClient = new HttpClient(httpClientHandler))
+                        {
+                            var response = httpClient.GetStreamAsync(driver.Link);
+                            response.Result.CopyTo(output);
+                        }
 
                         output.Flush();
                         output.Close();
-                        driver.CurrentStatus = Driver.ProcessStatus.DOWNLOADED;
+                        // The file is kept only when it matches the CRC that the server lists for it.
+                        if (FileProcess.IsCrc32Match(tempFolderPath + filename, driver.Crc))
+                            driver.CurrentStatus = Driver.ProcessStatus.DOWNLOADED;
+                        else
+                        {
+                            File.Delete(tempFolderPath + filename);
+                            driver.CurrentStatus = Driver.ProcessStatus.DOWNLOADED_FAILED;
+                        }
                     }
                     catch (Exception exDownload)
                     {
@@ -105,9 +115,11 @@ namespace General
         {
             try
             {
-                WebClient client = new WebClient();
-                client.Proxy = null;
-                client.DownloadFile(url, downloadFilename);
+                using (WebClient client = new WebClient())
+                {
+                    client.Proxy = null;
+                    client.DownloadFile(url, downloadFilename);
+                }
                 return true;
             }
             catch (Exception ex)
