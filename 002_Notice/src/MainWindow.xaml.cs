@@ -467,16 +467,22 @@ namespace Notice
             pramData.Add(new KeyValuePair<string, string>("lang", this.languageName));
 
             HttpContent content = new FormUrlEncodedContent(pramData);
-            HttpResponseMessage responds = http.PostAsync(uri, content).Result;
-            // A non-success status throws here. Inside Reload that lands in the catch, which
-            // closes the pop-up.
-            responds.EnsureSuccessStatusCode();
-
-            content.Dispose();
-            if (http != null)
+            HttpResponseMessage responds = null;
+            try
             {
-                http.Dispose();
-                httpclienthandler.Dispose();
+                responds = http.PostAsync(uri, content).Result;
+                // A non-success status throws here, after the content of the response is disposed.
+                // Inside Reload that lands in the catch, which closes the pop-up.
+                responds.EnsureSuccessStatusCode();
+            }
+            finally
+            {
+                content.Dispose();
+                if (http != null)
+                {
+                    http.Dispose();
+                    httpclienthandler.Dispose();
+                }
             }
 
             // PostAsync buffers the whole body by default, so the content can still be read after

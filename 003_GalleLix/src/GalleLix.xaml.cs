@@ -274,14 +274,18 @@ namespace GalleLix
                             Helpers.Log("[ERROR]: Failed to download. " + exc.Message);
                             Helpers.ShowDebug(exc.Message, false);
                             IsDownloading = false;
+                            this.EndThisInstance();
                         }
                         catch (Exception exc)
                         {
                             Helpers.Log("[ERROR]: Failed to download. " + exc.Message);
                             Helpers.ShowDebug(exc.Message, false);
                             IsDownloading = false;
+                            this.EndThisInstance();
                         }
                     }
+                    else
+                    { this.EndThisInstance(); }
                 }
             }
             else
@@ -296,6 +300,7 @@ namespace GalleLix
             {
                 Helpers.Log("User canceled downloading progress.");
                 m_pelravelLiveUpdate.CurrentStatus = Driver.ProcessStatus.READY_FOR_DOWNLOAD;
+                this.EndThisInstance();
                 return;
             }
             else if (e.Error != null)
@@ -303,6 +308,7 @@ namespace GalleLix
                 Helpers.Log("Downloading file failed with error: " + e.Error.Message.Replace("update.vendor.example", "update server"));
                 Helpers.ShowDebug(e.Error.Message.Replace("update.vendor.example", "update server"), false);
                 m_pelravelLiveUpdate.CurrentStatus = Driver.ProcessStatus.DOWNLOADED_FAILED;
+                this.EndThisInstance();
                 return;
             }
 
@@ -321,8 +327,7 @@ namespace GalleLix
 
             m_pelravelLiveUpdate.CurrentStatus = Driver.ProcessStatus.DOWNLOADED;
 
-            if (!String.IsNullOrEmpty(m_pelravelLiveUpdate.Crc)
-                && FileProcess.IsCrc32Match(FileProcess.CombinePath(this.m_sFullPathOftempFolder_CurrentDrv, m_pelravelLiveUpdate.File), m_pelravelLiveUpdate.Crc) == false)
+            if (FileProcess.IsCrc32Match(FileProcess.CombinePath(this.m_sFullPathOftempFolder_CurrentDrv, m_pelravelLiveUpdate.File), m_pelravelLiveUpdate.Crc) == false)
             {
                 Helpers.Log("Download file has wrong CRC, delete it.");
                 FileProcess.DeleteFolder(m_pelravelLiveUpdate, this.m_sFullPathOfTempFolder_Root, this.m_sFullPathOftempFolder_CurrentDrv);

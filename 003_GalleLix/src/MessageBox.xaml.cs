@@ -12,7 +12,7 @@ namespace GalleLix
     /// </summary>
     public partial class MessageBoxWindow : Window
     {
-        private MainWindow.MessageReturnType MRT;
+        private MainWindow.MessageReturnType MRT = MainWindow.MessageReturnType.Stop;
         public MainWindow.MessageReturnType messageType
         {
             get { return MRT; }
@@ -28,6 +28,7 @@ namespace GalleLix
             btn_OK.Click += btnOnly_OK_Click;
 
             Microsoft.Win32.SystemEvents.UserPreferenceChanged += SystemEvents_UserPreferenceChanged;
+            this.Closed += (s, e) => Microsoft.Win32.SystemEvents.UserPreferenceChanged -= SystemEvents_UserPreferenceChanged;
 
             uxMainGrid.MouseLeftButtonDown += new System.Windows.Input.MouseButtonEventHandler(uxMainGrid_MouseLeftButtonDown);
         }

@@ -35,6 +35,7 @@ namespace FendeTia {
             InitializeComponent();
             SizeChange();
             Microsoft.Win32.SystemEvents.UserPreferenceChanged += new Microsoft.Win32.UserPreferenceChangedEventHandler(this.SystemEvents_UserPreferenceChanged);
+            this.Closed += (s, e) => Microsoft.Win32.SystemEvents.UserPreferenceChanged -= new Microsoft.Win32.UserPreferenceChangedEventHandler(this.SystemEvents_UserPreferenceChanged);
             btnOnly_OK.Click += new RoutedEventHandler(this.btnOnly_OK_Click);
             btn_Later.Click += new RoutedEventHandler(this.btn_Later_Click);
             btn_OK.Click += new RoutedEventHandler(this.btn_OK_Click);
@@ -161,9 +162,9 @@ namespace FendeTia {
                     btn_OK.IsEnabled = false;
                 }
                 TextBox tBox = sender as TextBox;
-                // Only ASCII letters and digits pass. An empty string also passes, since it has no
-                // disallowed character.
-                if(IsNumandEG(tBox.Text))
+                // Only ASCII letters and digits pass. An empty box, as cleared on focus, keeps the
+                // focus.
+                if(tBox.Text != "" && IsNumandEG(tBox.Text))
                 {
                     switch (tBox.Name)
                     {

@@ -28,6 +28,7 @@ namespace FendeTia {
             InitializeComponent();            
             SizeChange();
             Microsoft.Win32.SystemEvents.UserPreferenceChanged += new Microsoft.Win32.UserPreferenceChangedEventHandler(this.SystemEvents_UserPreferenceChanged);
+            this.Closed += (s, e) => Microsoft.Win32.SystemEvents.UserPreferenceChanged -= new Microsoft.Win32.UserPreferenceChangedEventHandler(this.SystemEvents_UserPreferenceChanged);
             btnOnly_OK.Click += new RoutedEventHandler(this.btnOnly_OK_Click);
             btn_Later.Click += new RoutedEventHandler(this.btn_Later_Click);
             // Both OK buttons share one handler, so each returns Ok.

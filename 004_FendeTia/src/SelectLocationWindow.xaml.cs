@@ -45,6 +45,7 @@ namespace FendeTia
 
             // Set event handler when Windows is change
             SystemEvents.UserPreferenceChanged += new UserPreferenceChangedEventHandler(this.SystemEvents_UserPreferenceChanged);
+            this.Closed += (s, e) => SystemEvents.UserPreferenceChanged -= new UserPreferenceChangedEventHandler(this.SystemEvents_UserPreferenceChanged);
             SizeChange();
 
             btn_OK.Click += Btn_OK_Click;

@@ -9,7 +9,7 @@ namespace FendeTia.CS {
     //Universal Windows Package
     public class C_UWP {
         //https://stackoverflow.com/questions/33977458/get-information-about-package-location-for-windows-store-apps
-        public static System.DateTime UWPInstallDate = System.DateTime.UtcNow;
+        public static System.DateTime UWPInstallDate = System.DateTime.MinValue;
         /// <summary>
         /// Builds one entry per package installed for the current user. Returns an empty list when
         /// no packages come back; packages that throw while being read are left out.
@@ -32,9 +32,8 @@ namespace FendeTia.CS {
                                 // The date is formatted to day precision and then parsed back, so
                                 // the comparison below ignores the time of day.
                                 Driver.InstallDate = pkg.InstalledDate.ToString("yyyy/MM/dd");
-                                // UWPInstallDate starts at the current UTC time, so it only moves
-                                // forward for install dates later than the moment it was first
-                                // set.
+                                // UWPInstallDate starts at the earliest date, so it ends at the
+                                // latest install date.
                                 if (UWPInstallDate < Convert.ToDateTime(Driver.InstallDate))
                                 {
                                     UWPInstallDate = Convert.ToDateTime(Driver.InstallDate);

@@ -48,14 +48,14 @@ namespace FendeTia.UserControls
       // Any other type throws InvalidCastException here.
       m_dataset_InSettings = (DataSet)this.DataContext;
 
-      // Text containing the "{NewLine}" placeholder is rebuilt with real line breaks. With one
-      // separator, the loop copies the first two segments.
+      // Text containing the "{NewLine}" placeholder is rebuilt with real line breaks, one line for
+      // each segment.
       string[] spearator = { "{NewLine}" };
       string[] td = txt_content.Text.Split(spearator, StringSplitOptions.None);
       if (td.Length >= 2)
       {
         this.txt_content.Text = "";
-        for (int i = 0; i <= spearator.Length; i++)
+        for (int i = 0; i < td.Length; i++)
         {
           txt_content.Text += td[i] + Environment.NewLine;
         }
@@ -107,6 +107,11 @@ namespace FendeTia.UserControls
     {
         var window = (MainWindow)Window.GetWindow(this);
         window.ShowMessageBox("test", MainWindow.MessageType.Scanning, false);
+        if (e.Error != null)
+        {
+          Helpers.Log("[ERROR]: " + e.Error.Message);
+          MessageBox.Show("Export error.");
+        }
     }
     private string str_SaveFileName = "";
 
@@ -183,14 +188,15 @@ namespace FendeTia.UserControls
     }
     private void bw_send_DoWork(object sender, DoWorkEventArgs e)
     {
-        // The token, serial number and report are combined into one JSON object. That text is then
+        sendSucc = false;
+        // The token, serial number and report are serialized into one JSON object. That text is then
         // gzip-compressed and Base64-encoded before posting.
-        String str_transferdata = "{\"token\":\"" + str_token + "\",\"barcode\":\"" + m_dataset_InSettings.ProductSerialNumber + "\",\"otherInfo\":\"" + exportInfo(false) + "\"}";
+        String str_transferdata = Newtonsoft.Json.JsonConvert.SerializeObject(new { token = str_token, barcode = m_dataset_InSettings.ProductSerialNumber, otherInfo = exportInfo(false) });
         Byte[] data_zip = Gzip(str_transferdata);
         String str_data = ToBase64(data_zip);
         String result = PostData(str_data);
-        // Any reply other than exactly "ok" or "error" leaves sendSucc at its previous value. An
-        // exception from PostData ends this worker without touching sendSucc.
+        // sendSucc is true only for a reply of exactly "ok". An exception from PostData ends this
+        // worker with sendSucc false.
         if (result == "ok")
         {
           sendSucc = true;
@@ -529,7 +535,7 @@ namespace FendeTia.UserControls
               diskTotalSizeStr = diskTotalSize + " MB";
             }
 
-            if (!String.IsNullOrEmpty(GPUDescription))
+            if (!String.IsNullOrEmpty(diskModel))
             {
               str = "Drive:";
               str = str.PadRight(spaceLength, ' ');
@@ -606,6 +612,7 @@ namespace FendeTia.UserControls
         // good if powercfg filled the output pipe.
         retStr = promptProcess.StandardOutput.ReadToEnd(); // Receives the standard output, or the console, and writes it to a string.
         promptProcess.WaitForExit(); // Pauses the program until the process has finished running.
+        promptProcess.Dispose();
         outputbuilder.Append(str + retStr + Environment.NewLine);
       }
       catch (Exception ex)
@@ -681,6 +688,7 @@ namespace FendeTia.UserControls
           catch
           {
               //skip in case of binary cast error
+              outputbuilder.Append(Environment.NewLine);
           }
 
         }
@@ -729,10 +737,11 @@ namespace FendeTia.UserControls
     {
       String TempVBiosVersions = "N/A";
       String TempTotalMemory = "";
+      Monitor.Hardware.Computer thisComputer = null;
       try
       {
 
-        Monitor.Hardware.Computer thisComputer = new Monitor.Hardware.Computer()
+        thisComputer = new Monitor.Hardware.Computer()
         {
           GPUEnabled = true
         };
@@ -765,12 +774,15 @@ namespace FendeTia.UserControls
             }
 
         }
-        thisComputer.Close();
 
       }
       catch (Exception e)
       {
         Console.WriteLine(e.Message);
+      }
+      finally
+      {
+        if (thisComputer != null) thisComputer.Close();
       }
 
       // Only the memory list is returned. It is empty when no Nvidia GPU is found or the library
@@ -861,7 +873,7 @@ namespace FendeTia.UserControls
       // The padding length is counted in characters, so wide characters shorten it. Example:
       // "中文AB" with sLen 10 measures 6 columns over 4 characters, so rLen is 8 and PadRight adds 4
       // spaces to fill 10 columns.
-      rLen = sLen - (len - org.Length);
+      rLen = sLen - (len - rs.Length);
 
       if (bool_RL)
       {
@@ -919,18 +931,16 @@ namespace FendeTia.UserControls
         byte[] sentdata = Encoding.UTF8.GetBytes(str_postdata);
         req.ContentType = "application/x-www-form-urlencoded";
         req.ContentLength = sentdata.Length;
-        Stream newStream = req.GetRequestStream();
-        newStream.Write(sentdata, 0, sentdata.Length);
-        newStream.Close();
+        using (Stream newStream = req.GetRequestStream())
+        {
+            newStream.Write(sentdata, 0, sentdata.Length);
+        }
         //5.1 獲得網頁響應
-        WebResponse res = req.GetResponse();//接收回應
-        Stream stream = res.GetResponseStream();
-        StreamReader reader = new StreamReader(stream);
-        string retstr = reader.ReadToEnd();
-        reader.Close();
-        stream.Close();
-        res.Close();
-        return retstr;
+        using (WebResponse res = req.GetResponse())//接收回應
+        using (StreamReader reader = new StreamReader(res.GetResponseStream()))
+        {
+            return reader.ReadToEnd();
+        }
     }
   }
 }
