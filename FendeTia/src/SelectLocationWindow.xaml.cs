@@ -11,9 +11,9 @@ using General;
 namespace FendeTia
 {
     /// <summary>
-    /// Interaction logic for SelcectLocationWindow.xaml
+    /// Interaction logic for SelectLocationWindow.xaml
     /// </summary>
-    public partial class SelcectLocationWindow : Window
+    public partial class SelectLocationWindow : Window
     {
         public delegate void ReturnValueDelegate(string Country, string CountryName);
 
@@ -21,8 +21,8 @@ namespace FendeTia
         /// Defaults used when OK is pressed without touching any radio button; they match the Tag
         /// given to every "Other" button.
         /// </summary>
-        public string str_SelcectCountry = "Global" ;
-        public string str_SelcectOriginalCountryName = "Global";
+        public string str_SelectCountry = "Global" ;
+        public string str_SelectOriginalCountryName = "Global";
 
         /// <summary>
         /// Receives the choice from a radio button's ReturnValueCallback, so the last button to
@@ -30,8 +30,8 @@ namespace FendeTia
         /// </summary>
         private void SetReturnValueCallbackFun(string Country, string CountryName)
         {
-            str_SelcectCountry = Country;
-            str_SelcectOriginalCountryName = CountryName;
+            str_SelectCountry = Country;
+            str_SelectOriginalCountryName = CountryName;
         }
 
         /// <summary>
@@ -39,7 +39,7 @@ namespace FendeTia
         /// any parse error or malformed entry is swallowed, leaving the tabs partly or wholly
         /// filled.
         /// </summary>
-        public SelcectLocationWindow(string str_AllLocationJsonString)
+        public SelectLocationWindow(string str_AllLocationJsonString)
         {
             InitializeComponent();
 
@@ -212,11 +212,11 @@ namespace FendeTia
         {
             // Only the stored display name is rewritten; the country code from an "Other" button
             // is already "Global".
-            str_SelcectOriginalCountryName = str_SelcectOriginalCountryName.Replace("Other", "Global");
+            str_SelectOriginalCountryName = str_SelectOriginalCountryName.Replace("Other", "Global");
 
             // Settings are only changed here, not saved to disk; persisting is left to the caller.
-            FendeTia.Properties.Settings.Default.CustomerServiceCountry = str_SelcectCountry;
-            FendeTia.Properties.Settings.Default.CustomerServiceCountryName = str_SelcectOriginalCountryName;
+            FendeTia.Properties.Settings.Default.CustomerServiceCountry = str_SelectCountry;
+            FendeTia.Properties.Settings.Default.CustomerServiceCountryName = str_SelectOriginalCountryName;
 
             this.Close();
 
@@ -228,8 +228,8 @@ namespace FendeTia
 
             // Reloads the saved pair so a caller reading the public fields after Close sees the
             // earlier choice, not the unconfirmed click.
-            str_SelcectOriginalCountryName = FendeTia.Properties.Settings.Default.CustomerServiceCountryName;
-            str_SelcectCountry = FendeTia.Properties.Settings.Default.CustomerServiceCountry;
+            str_SelectOriginalCountryName = FendeTia.Properties.Settings.Default.CustomerServiceCountryName;
+            str_SelectCountry = FendeTia.Properties.Settings.Default.CustomerServiceCountry;
 
             this.Close();
 

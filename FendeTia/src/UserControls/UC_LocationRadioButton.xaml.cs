@@ -5,12 +5,12 @@ using System.Windows.Controls;
 namespace FendeTia.UserControls
 {
     /// <summary>
-    /// One location of SelcectLocationWindow; reports its Tag (country) and Content (name) when
+    /// One location of SelectLocationWindow; reports its Tag (country) and Content (name) when
     /// checked.
     /// </summary>
     public partial class UC_LocationRadioButton : UserControl
     {
-        public event SelcectLocationWindow.ReturnValueDelegate ReturnValueCallback;
+        public event SelectLocationWindow.ReturnValueDelegate ReturnValueCallback;
 
         public UC_LocationRadioButton()
         {
