@@ -344,7 +344,7 @@ namespace FendeTia.UserControls
       try
       {
         List<string> outputMemoryDetailListStr = new List<string>();
-        ulong byteMemSize = 0;
+        ulong totalMemSizeMb = 0;
         int speed = 0;
 
         using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_PhysicalMemory"))
@@ -372,8 +372,7 @@ namespace FendeTia.UserControls
                 memSize = memSizeMb + " MB";
               }
 
-              // byteMemSize sums the per-module sizes in MB, not in bytes.
-              byteMemSize += memSizeMb;
+              totalMemSizeMb += memSizeMb;
             }
 
             int iMemType = 0;
@@ -415,14 +414,14 @@ namespace FendeTia.UserControls
         string strTotalMemSize = "";
         // Totals of 10240 MB or more print in GB with up to two decimals. 12800 MB gives "12.5 GB"
         // and 16384 MB gives "16 GB".
-        if (byteMemSize >= 10240)
+        if (totalMemSizeMb >= 10240)
         {
-          double mem_GB = byteMemSize / 1024d;
+          double mem_GB = totalMemSizeMb / 1024d;
           strTotalMemSize = mem_GB.ToString("0.##") + " GB";
         }
         else
         {
-          strTotalMemSize = byteMemSize + " MB";
+          strTotalMemSize = totalMemSizeMb + " MB";
         }
 
         str = str + strTotalMemSize + " @ " + speed / 2 + " MHz" + Environment.NewLine;
