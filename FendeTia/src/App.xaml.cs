@@ -52,7 +52,6 @@ namespace FendeTia
         /// </summary>
         private static void CreateJumpTask()
         {
-            string path = Assembly.GetExecutingAssembly().Location;
             JumpTask jumpTask = new JumpTask();
             jumpTask.ApplicationPath = "http://www.vendor.example/index.php";
             jumpTask.IconResourcePath = AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "Icon//pelravel.ico";

@@ -259,17 +259,15 @@ namespace FendeTia
 
             // Ratio of physical pixels to WPF units, e.g. 1920 / 1536 = 1.25 at 125% scaling;
             // dividing by it turns the pixel size into units.
-            double expected_scalling_factor = real_full_screen_width / cur_full_screen_width;
-
-            double resize_factor_width = expected_scalling_factor;
+            double resize_factor_width = real_full_screen_width / cur_full_screen_width;
 
             // Example: on a 3840-pixel-wide screen at 200%, 1200 * 2 / 2 = 1200 units wide.
-            this.Width = (double)((1200 * (real_full_screen_width / 1920)) / resize_factor_width);
+            this.Width = (1200 * (real_full_screen_width / 1920)) / resize_factor_width;
 
 
             double resize_factor_height = (real_full_screen_height / cur_full_screen_height);
 
-            this.Height = (double)((675 * (real_full_screen_height / 1080)) / resize_factor_height);
+            this.Height = (675 * (real_full_screen_height / 1080)) / resize_factor_height;
 
         }
 

@@ -151,7 +151,7 @@ namespace GalleLix
             }
             catch (Exception exc)
             {
-                Helpers.Log(exc.Message.ToString());
+                Helpers.Log(exc.Message);
             }
 
             Helpers.Log("Checking for updates.");
@@ -439,8 +439,7 @@ namespace GalleLix
 
         private void SizeChange()
         {
-            System.Drawing.Rectangle rec = System.Windows.Forms.Screen.PrimaryScreen.Bounds;
-            double ScreenPhyWidth = rec.Width;
+            double ScreenPhyWidth = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width;
             double ScreenPhyHeight = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height;
             double ScreenLogWidth = SystemParameters.PrimaryScreenWidth;
             double ScreenLogHeight = SystemParameters.PrimaryScreenHeight;

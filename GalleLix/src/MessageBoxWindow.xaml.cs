@@ -91,8 +91,7 @@ namespace GalleLix
 
         private void SizeChange()
         {
-            System.Drawing.Rectangle rec = System.Windows.Forms.Screen.PrimaryScreen.Bounds;
-            double ScreenPhyWidth = rec.Width;
+            double ScreenPhyWidth = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width;
             double ScreenPhyHeight = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height;
             double ScreenLogWidth = SystemParameters.PrimaryScreenWidth;
             double ScreenLogHeight = SystemParameters.PrimaryScreenHeight;

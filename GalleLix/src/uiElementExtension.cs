@@ -8,7 +8,7 @@ namespace GalleLix
    public static  class uiElementExtension
     {
         // This is an Action that does nothing. It can be passed to the Dispatcher, and it will cause the Dispatcher to force an update
-        private static Action NoDoDelegate = (Action)(() => { });
+        private static Action NoDoDelegate = () => { };
 
         /// <summary>
         /// Forces the Dispatcher to update the UIElement

@@ -159,7 +159,7 @@ namespace Notice
                 bool_IsGaming = false;
                 img_header.Source = cfunction.GetImageSource("PELRAVEL Notification", "Image", "header_bg_general.png");
                 img_FAQ.Source = cfunction.GetImageSource("PELRAVEL Notification", "Image", "uploading_icon_general.png");
-                txt_FAQ.Foreground = new SolidColorBrush(Color.FromArgb(255, (Byte)0, (Byte)164, (Byte)255));
+                txt_FAQ.Foreground = new SolidColorBrush(Color.FromArgb(255, 0, 164, 255));
             }
         }
 

@@ -97,8 +97,7 @@ namespace FendeTia.UserControls
         {
             // Reads the language on the worker thread; the result goes through the shared field
             // for the completed handler.
-            string lang_temp = m_dataset_InFaq.UiLanguage;
-            json_string = QueryServer("common", lang_temp, "");
+            json_string = QueryServer("common", m_dataset_InFaq.UiLanguage, "");
         }
         # region Utility functions
         /// <summary>
@@ -148,8 +147,7 @@ namespace FendeTia.UserControls
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
             // The button's Tag must hold the link to open; a missing Tag throws here.
-            string str_temp = (sender as Button).Tag.ToString();
-            System.Diagnostics.Process.Start(str_temp);
+            System.Diagnostics.Process.Start((sender as Button).Tag.ToString());
         }
 
         private void btn_faq_link_Click(object sender, RoutedEventArgs e)
